@@ -1,0 +1,229 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace ZalreRio.CodeAnalysis
+{
+    /// <summary>
+    /// Scans Script line by line and reports suspected problems as ScriptProbrem entries; state is
+    /// kept across lines, so braces, comments and strings may span lines.
+    /// </summary>
+    public class CodeClass
+    {
+        /// <summary>
+        /// スクリプトコード
+        /// </summary>
+        public string Script { get; set; }
+        /// <summary>
+        /// 文字をセパレート
+        /// </summary>
+        private string SplitOnArg(string str)
+        {
+            string returnText = "";
+            // The single-element array makes the outer loop run exactly once over str.
+            string[] SplitTest = { str };
+            foreach (var item in SplitTest)
+            {
+                foreach (var item2 in item)
+                {
+                    if (item2 == '(')
+                    {
+                        // Returns the text before the first '(', e.g. "print(x" gives "print";
+                        // text with no '(' gives "", which the caller treats as no call.
+                        return returnText;
+                    }
+                    else
+                    {
+                        returnText += item2;
+                    }
+                }
+            }
+            return "";
+        }
+        /// <summary>
+        /// スクリプトを解析して結果を返す
+        /// </summary>
+        public List<ScriptProbrem> Dignostics()
+        {
+            // Null or empty script yields null rather than an empty list, so callers must check
+            // for null.
+            if(string.IsNullOrEmpty(Script))
+            {
+                return null;
+            }
+
+            List<ScriptProbrem> ScriptProbrems = new List<ScriptProbrem>();
+
+            StringReader reader = new StringReader(Script);
+            char LastChar = ' ';
+
+            // Net brace depth for the whole script: '{' adds one, '}' subtracts one; checked only
+            // after the last line.
+            long CharCount = 0;
+            bool UseWord = false;
+
+            // Net parenthesis depth since the last '{', '}' or ';'; reset to zero after a call is
+            // checked.
+            long ParenCount = 0;
+            long CharCount2 = 0;
+            long LineCount = 0;
+            bool MultiLineComment = false;
+            // Characters gathered since the last '{', '}' or ';', used to pull out the name of a
+            // called function.
+            string Stopper = "";
+
+            while (reader.Peek() > -1)
+            {
+                string line = reader.ReadLine();
+                LineCount++;
+                // Column is 1-based and restarts on every line.
+                CharCount2 = 0;
+                foreach (char item in line)
+                {
+                    CharCount2++;
+                    if (item == '"')
+                    {
+                        // LastChar skips spaces, so "a" "b" is flagged as well as "a""b".
+                        if (!UseWord && LastChar == '"')
+                        {
+                            ScriptProbrem scriptProbrem = new ScriptProbrem();
+                            scriptProbrem.Message = "文字列は連結されていません";
+                            scriptProbrem.StackCharCount = CharCount2;
+                            scriptProbrem.StackLine = LineCount;
+                            ScriptProbrems.Add(scriptProbrem);
+                        }
+
+                        // Every quote toggles string mode; there is no escape handling, so an
+                        // escaped quote also toggles it.
+                        if (UseWord)
+                        {
+                            UseWord = false;
+                        }
+                        else
+                        {
+                            UseWord = true;
+                        }
+                    }
+                    if (!UseWord)
+                    {
+                        if (!MultiLineComment)
+                        {
+                            bool SettingStopper = false;
+                            switch (item)
+                            {
+                                case '{':
+                                    CharCount++;
+                                    SettingStopper = true;
+                                    break;
+                                case '}':
+                                    SettingStopper = true;
+                                    CharCount--;
+                                    break;
+                                case ';':
+                                    SettingStopper = true;
+                                    break;
+                                case '(':
+                                    ParenCount++;
+                                    Stopper += item;
+                                    break;
+                                case ')':
+                                    ParenCount--;
+                                    Stopper += item;
+                                    break;
+                                default:
+                                    Stopper += item;
+                                    break;
+                            }
+
+                            // Only a statement end or a brace triggers the check, so a call is
+                            // judged on the text back to that point, e.g. "print(1;" reports a
+                            // missing ')' at the ';'.
+                            if (SettingStopper)
+                            {
+                                string a = SplitOnArg(Stopper);
+
+                                if (a != "")
+                                {
+                                    if (ParenCount >= 1)
+                                    {
+                                        ScriptProbrem scriptProbrem = new ScriptProbrem();
+                                        scriptProbrem.StackCharCount = CharCount2;
+                                        scriptProbrem.StackLine = LineCount;
+                                        scriptProbrem.Message = ")が必要です";
+                                        ScriptProbrems.Add(scriptProbrem);
+                                    }
+                                    if (ParenCount <= -1)
+                                    {
+                                        ScriptProbrem scriptProbrem = new ScriptProbrem();
+                                        scriptProbrem.StackCharCount = CharCount2;
+                                        scriptProbrem.StackLine = LineCount;
+                                        scriptProbrem.Message = " ( が必要です";
+                                        ScriptProbrems.Add(scriptProbrem);
+                                    }
+                                    ParenCount = 0;
+
+                                    // Names not found as keys of ParserFunction.s_functions are
+                                    // reported; the lookup uses the raw text, including any
+                                    // leading spaces or tabs.
+                                    if (ParserFunction.s_functions.ContainsKey(a))
+                                    {
+                                    }
+                                    else
+                                    {
+                                        ScriptProbrem scriptProbrem = new ScriptProbrem();
+                                        scriptProbrem.StackCharCount = CharCount2;
+                                        scriptProbrem.StackLine = LineCount;
+                                        scriptProbrem.Message = $"{a}は標準では定義されていない関数です";
+                                        ScriptProbrems.Add(scriptProbrem);
+                                    }
+                                }
+                                Stopper = "";
+                            }
+
+                            if (item == '/' && LastChar == '/')
+                            {
+                                // Skips the LastChar update so "//" is not kept as the previous
+                                // character; the rest of the line is still scanned.
+                                continue;
+                            }
+                            if (item == '*' && LastChar == '/')
+                            {
+                                MultiLineComment = true;
+                            }
+                        }
+                        else
+                        {
+                            if (item == '/' && LastChar == '*')
+                            {
+                                MultiLineComment = false;
+                            }
+                        }
+                    }
+
+                    // Spaces never become LastChar, so checks on the previous character look past
+                    // them.
+                    if (item != ' ')
+                    {
+                        LastChar = item;
+                    }
+
+
+                }
+            }
+            // Brace imbalance carries no line or column; StackLine and StackCharCount stay 0.
+            if (CharCount > 0)
+            {
+                ScriptProbrem scriptProbrem = new ScriptProbrem();
+                scriptProbrem.Message = "}が必要です";
+                ScriptProbrems.Add(scriptProbrem);
+            }
+
+            if (CharCount < 0)
+            {
+                ScriptProbrem scriptProbrem = new ScriptProbrem();
+                scriptProbrem.Message = "{は不要です";
+                ScriptProbrems.Add(scriptProbrem);
+            }
+            return ScriptProbrems;
+        }
+    }
+}
