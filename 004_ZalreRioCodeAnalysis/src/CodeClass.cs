@@ -162,9 +162,9 @@ namespace ZalreRio.CodeAnalysis
                                     ParenCount = 0;
 
                                     // Names not found as keys of ParserFunction.s_functions are
-                                    // reported; the lookup uses the raw text, including any
-                                    // leading spaces or tabs.
-                                    if (ParserFunction.s_functions.ContainsKey(a))
+                                    // reported; the lookup uses the name without the white space
+                                    // around it.
+                                    if (ParserFunction.s_functions.ContainsKey(a.Trim()))
                                     {
                                     }
                                     else
@@ -181,12 +181,16 @@ namespace ZalreRio.CodeAnalysis
 
                             if (item == '/' && LastChar == '/')
                             {
-                                // Skips the LastChar update so "//" is not kept as the previous
-                                // character; the rest of the line is still scanned.
-                                continue;
+                                // The rest of the line is a comment: both slashes leave the
+                                // pending text, the line is not scanned further, and no previous
+                                // character is kept.
+                                Stopper = Stopper.Remove(Stopper.LastIndexOf('/', Stopper.Length - 2));
+                                LastChar = ' ';
+                                break;
                             }
                             if (item == '*' && LastChar == '/')
                             {
+                                Stopper = Stopper.Remove(Stopper.LastIndexOf('/'));
                                 MultiLineComment = true;
                             }
                         }
