@@ -1,0 +1,25 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+static class Program
+{
+    [STAThread]
+    static void Main()
+    {
+        bool enableVisualStyles = /*EVS*/;
+        if (enableVisualStyles)
+        {
+            Application.EnableVisualStyles();
+        }
+        Application.SetCompatibleTextRenderingDefault(/*CTD*/);
+        try
+        {
+            ZalreRio.Runner.LoadPackage(Assembly.GetEntryAssembly().Location);
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine(ex.ToString());
+        }
+    }
+}
