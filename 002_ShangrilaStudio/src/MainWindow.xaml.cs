@@ -1,6 +1,4 @@
 using ICSharpCode.AvalonEdit;
-using ICSharpCode.AvalonEdit.Document;
-using ICSharpCode.AvalonEdit.Rendering;
 using Microsoft.Win32;
 using Shangri_la_Plugin;
 using System;
@@ -707,12 +705,12 @@ namespace Shangri_la_Studio
             {
                 switch (location)
                 {
-                    case OpenLocation.Document:
+                    case OpenLocation.MainFrame:
                         // Plugin controls opened in the document area always use the anchorable
                         // form.
                         Host.OpenTab(control, true);
                         break;
-                    case OpenLocation.Right:
+                    case OpenLocation.RightSide:
                         Host.OpenRightTab(control);
                         break;
                     case OpenLocation.Bottom:

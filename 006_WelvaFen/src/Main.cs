@@ -19,7 +19,7 @@ namespace WelvaFen
             BP b = new BP();
             b.Host = this;
             this.Host.RegisterBuilder(b);
-            this.Host.OpenWindowControl(b.UI, OpenLocation.Right);
+            this.Host.OpenWindowControl(b.UI, OpenLocation.RightSide);
         }
     }
     public class BP:BuilderBase{
@@ -100,7 +100,7 @@ namespace WelvaFen
                    
                     // The options are read again here, so the windowed/console choice comes from
                     // the panel at this moment.
-                    if(this.UI.Options.Target == Target.Winexe)
+                    if(this.UI.Options.Target == Target.WinEXE)
                     {
                         // A windowed exe is started through the shell with no output capture.
                         Process.Start(filename); //実行

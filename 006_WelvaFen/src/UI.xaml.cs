@@ -57,7 +57,7 @@ namespace WelvaFen
                     p = Platform.AnyCPU;
                 }else if (this.comboBox1.SelectedItem == this.anycpu32item)
                 {
-                    p = Platform.AnyCPU32BitPreferred;
+                    p = Platform.AnyCPU32bitPreferred;
                 }
                 else if (this.comboBox1.SelectedItem == this.x64item)
                 {
@@ -75,12 +75,12 @@ namespace WelvaFen
                     p = Platform.Itanium;
                 }
 
-                Target t = Target.Exe;
+                Target t = Target.Console;
                 // IsChecked is a nullable bool. An indeterminate (null) state counts as unchecked,
                 // which gives a console exe.
                 if(this.checkBox1.IsChecked ?? false)
                 {
-                    t = Target.Winexe;
+                    t = Target.WinEXE;
                 }
                 // The paths are passed through as typed. An empty text box gives an empty string,
                 // not null.
