@@ -39,8 +39,10 @@ public class CompilerTests
     [Fact]
     public void CompiledExeRunsItsScript()
     {
-        string exe = Build("function add(a, b) { return a + b; } print(\"合計: \" + add(2, 3));", new BuildOptions());
+        string script = "function add(a, b) { return a + b; } print(\"合計: \" + add(2, 3));";
+        string exe = Build(script, new BuildOptions());
         Assert.Equal("合計: 5\n", Run(exe));
+        Assert.Equal(script, ZalreRio.Runner.ReadPackage(exe).data); // PackSpy opens a compiled exe
         Assert.Equal(3, Subsystem(exe));
         Assert.Equal(2, Subsystem(Build("print(1);", new BuildOptions { Target = Target.WinEXE })));
     }

@@ -43,14 +43,9 @@ namespace Shangri_la
         {
             try
             {
-                // Only an exact lowercase ".wsp" extension is read; any other file, including
-                // ".exe" or ".WSP", does nothing and shows no error.
-                if (System.IO.Path.GetExtension(path) == ".wsp")
-                    Read(ZalreRio.Runner.ReadPackage(path));
-                else
-                {
-
-                }
+                // ReadPackage finds the package in a .wsp or in an exe that Compile made; any
+                // other file throws, and the error message below is shown.
+                Read(ZalreRio.Runner.ReadPackage(path));
             }catch
             {
                 System.Windows.Forms.MessageBox.Show("ファイルを読み込めませんでした。\r\n有効なZalreRioパッケージではない可能性があります。", "Shangrila PackSpy", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);

@@ -1,4 +1,5 @@
 using ICSharpCode.AvalonEdit;
+using Microsoft.VisualBasic;
 using Microsoft.Win32;
 using Shangri_la_Plugin;
 using System;
@@ -507,6 +508,9 @@ namespace Shangri_la_Studio
         }
         public void Cut()
         {
+            var doc = (SelectedTab as DocumentPane);
+            if (doc != null)
+                doc.textBox.Cut();
         }
 
         private void Button_Click_10(object sender, RoutedEventArgs e)
@@ -515,7 +519,9 @@ namespace Shangri_la_Studio
         }
         public void Copy()
         {
-
+            var doc = (SelectedTab as DocumentPane);
+            if (doc != null)
+                doc.textBox.Copy();
         }
 
         private void Button_Click_11(object sender, RoutedEventArgs e)
@@ -525,17 +531,23 @@ namespace Shangri_la_Studio
 
         public void Paste()
         {
-
+            var doc = (SelectedTab as DocumentPane);
+            if (doc != null)
+                doc.textBox.Paste();
         }
 
         private void Button_Click_12(object sender, RoutedEventArgs e)
         {
-
+            var doc = (SelectedTab as DocumentPane);
+            if (doc != null)
+                doc.textBox.Undo();
         }
 
         private void Button_Click_13(object sender, RoutedEventArgs e)
         {
-
+            var doc = (SelectedTab as DocumentPane);
+            if (doc != null)
+                doc.textBox.Redo();
         }
 
         private void MenuItem_Click_1(object sender, RoutedEventArgs e)
@@ -672,7 +684,13 @@ namespace Shangri_la_Studio
                 var doc = (SelectedTab as DocumentPane);
                 if (doc != null)
                 {
-
+                    // すべての出現箇所を置換する
+                    string text = Interaction.InputBox("置換する文字列を入力してください", "置換", "");
+                    if (text != "")
+                    {
+                        string replacement = Interaction.InputBox("置換後の文字列を入力してください", "置換", "");
+                        doc.textBox.Text = doc.textBox.Text.Replace(text, replacement);
+                    }
                 }
             }
         }
@@ -683,7 +701,20 @@ namespace Shangri_la_Studio
                 var doc = (SelectedTab as DocumentPane);
                 if (doc != null)
                 {
-
+                    // キャレットより後ろの次の出現箇所を選択し、無ければ先頭から探す
+                    string text = Interaction.InputBox("検索する文字列を入力してください", "検索", "");
+                    if (text != "")
+                    {
+                        var box = doc.textBox;
+                        int index = box.Text.IndexOf(text, box.SelectionStart + box.SelectionLength);
+                        if (index < 0)
+                            index = box.Text.IndexOf(text);
+                        if (index >= 0)
+                        {
+                            box.Focus();
+                            box.Select(index, text.Length);
+                        }
+                    }
                 }
             }
         }
