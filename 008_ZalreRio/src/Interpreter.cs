@@ -309,7 +309,7 @@ namespace ZalreRio
 
         private static double Number(Variable value, Token op)
         {
-            if (!(value.Object is double)) throw SyntaxError(op, $"'{op.Text}'は数値にしか使えません");
+            if (!(value.Object is double)) throw new Exception($"'{op.Text}'は数値にしか使えません({op.Line}行{op.Column}文字目)");
             return (double)value.Object;
         }
 
