@@ -52,7 +52,7 @@ namespace Xceed.Wpf.AvalonDock.Layout
             set { SelectedIndex = value; }
         }
 
-        public LayoutContent SelectedContent
+        public new LayoutContent SelectedContent
         {
             get { return SelectedItem as LayoutContent; }
         }
