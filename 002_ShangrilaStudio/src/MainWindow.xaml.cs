@@ -72,17 +72,16 @@ namespace Shangri_la_Studio
             PluginBase plg = null;
             guid = "";
 
-            // LoadFrom sits outside the try, so a file that is not a valid assembly throws from
-            // here instead of being skipped.
-            Assembly assembly = Assembly.LoadFrom(filename); // ファイルからアセンブリを取得
+            Assembly assembly;
             try
             {
-                // Every non-interface type is instantiated until one is a PluginBase; only the
-                // first such type in an assembly is used. A type that cannot be constructed
-                // throws, and the whole assembly is then treated as having no plugin.
+                // A file that is not a valid assembly throws here and is skipped.
+                assembly = Assembly.LoadFrom(filename); // ファイルからアセンブリを取得
+                // Only concrete PluginBase types are instantiated; the first one in an assembly is
+                // used. A plugin type whose constructor throws leaves the assembly with no plugin.
                 foreach (var t in assembly.GetTypes()) // 型一覧を取得
                 {
-                    if (t.IsInterface) continue; // インターフェースの場合はスキップ
+                    if (t.IsInterface || t.IsAbstract || !typeof(PluginBase).IsAssignableFrom(t)) continue; // インターフェースや拡張でない型はスキップ
                     plg = Activator.CreateInstance(t) as PluginBase; // インスタンスを作成
                     if (plg != null) // 拡張の基となるクラスである場合
                     {
@@ -187,7 +186,7 @@ namespace Shangri_la_Studio
         {
             // The screen point is converted to window coordinates so that the 5-pixel edge bands
             // and the Chrome hit test below compare against WPF units, not raw pixels.
-            var screenPoint = new Point((int)lParam & 0xFFFF, ((int)lParam >> 16) & 0xFFFF);
+            var screenPoint = new Point((short)((long)lParam & 0xFFFF), (short)(((long)lParam >> 16) & 0xFFFF));
             var point = this.PointFromScreen(screenPoint);
 
             // Resize edges are tested before the title bar, so a point in the top 5 pixels resizes
@@ -473,8 +472,7 @@ namespace Shangri_la_Studio
                 var doc = (SelectedTab as DocumentPane);
                 if (doc != null)
                 {
-                    // When a path already exists, Save As writes the copy but keeps FilePath on
-                    // the old file, so later saves still go to the original.
+                    // Save As moves the tab to the new file, so later saves go there.
                     if (doc.FilePath != "")
                     {
                         var saveFileDialog = new SaveFileDialog
@@ -483,6 +481,7 @@ namespace Shangri_la_Studio
                         };
                         if (saveFileDialog.ShowDialog() == true)
                         {
+                            doc.FilePath = saveFileDialog.FileName;
                             File.WriteAllText(saveFileDialog.FileName, doc.textBox.Text);
                         }
                     }
@@ -563,10 +562,10 @@ namespace Shangri_la_Studio
         public void BuildAndRun()
         {
             var doc = (SelectedTab as DocumentPane);
-            if (doc != null)
+            if (doc != null && buildPropiders.SelectedItem != null)
             {
-                // The selected ListBoxItem is the key into Builders. With no builder selected, the
-                // lookup throws.
+                // The selected ListBoxItem is the key into Builders. With no builder selected,
+                // nothing is built.
                 if (!Builders[(System.Windows.Controls.ListBoxItem)buildPropiders.SelectedItem].BuildAndRun(doc.textBox.Text, filepath.Text))
                 {
                     System.Windows.MessageBox.Show("ビルドして実行に失敗しました", Builders[(System.Windows.Controls.ListBoxItem)buildPropiders.SelectedItem].Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
