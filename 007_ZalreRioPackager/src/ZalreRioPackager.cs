@@ -55,7 +55,7 @@ namespace ZalreRioPackager
         {
             try
             {
-                Build(text, filename);
+                if (!Build(text, filename)) return false;
 
                 Runner.LoadPackage(filename);
             }catch
