@@ -99,13 +99,13 @@ print(""面積: "" + area(3, 4 + 1), "" "", s);
     [Fact]
     public void DignosticsSkipsCommentsAndIndentation()
     {
-        string script = "print(\"a\");\nfunction f(x) {\n    print(x);\n}\n// note f(\nprint(\"b\" \"c\");\n/* g( */ print(1;\nfoo(2); // \"x\nprint(3;";
+        string script = "print(\"a\");\nfunction f(x) {\n    print(x);\n}\n// note f(\nprint(\"b\" \"c\");\n/* g( */ print(1;\n  foo(2); // \"x\nprint(3;";
         var problems = new CodeClass { Script = script }.Dignostics();
         Assert.Equal(new[] {
             "2:15 function fは標準では定義されていない関数です",
             "6:11 文字列は連結されていません",
             "7:17 )が必要です",
-            "8:7 fooは標準では定義されていない関数です",
+            "8:9 fooは標準では定義されていない関数です",
             "9:8 )が必要です" }, problems.ConvertAll(p => p.StackLine + ":" + p.StackCharCount + " " + p.Message));
     }
 }

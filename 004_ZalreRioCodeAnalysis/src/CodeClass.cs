@@ -139,7 +139,7 @@ namespace ZalreRio.CodeAnalysis
                             // missing ')' at the ';'.
                             if (SettingStopper)
                             {
-                                string a = SplitOnArg(Stopper);
+                                string a = SplitOnArg(Stopper).Trim();
 
                                 if (a != "")
                                 {
@@ -162,9 +162,8 @@ namespace ZalreRio.CodeAnalysis
                                     ParenCount = 0;
 
                                     // Names not found as keys of ParserFunction.s_functions are
-                                    // reported; the lookup uses the name without the white space
-                                    // around it.
-                                    if (ParserFunction.s_functions.ContainsKey(a.Trim()))
+                                    // reported; the name has no white space around it.
+                                    if (ParserFunction.s_functions.ContainsKey(a))
                                     {
                                     }
                                     else
