@@ -83,6 +83,7 @@ namespace ZalreRio.CodeCompiler
                 // so the return false below is never reached when errors exist.
                 foreach (CompilerError CompErr in results.Errors)
                 {
+                    File.Delete(TempAssemblyPath);
                     throw new Exception(CompErr.ErrorText);
                 }
                 return false;
@@ -93,6 +94,8 @@ namespace ZalreRio.CodeCompiler
                 Runner.CreatePackage(script, tmpPackagePath, Info, ResourceFiles, filepath, false, "");
                 /* Merge the temp files into 1 file. */
                 Runner.CreateEmbeddedPackageFromPackage(filepath, TempAssemblyPath, tmpPackagePath);
+                File.Delete(TempAssemblyPath);
+                File.Delete(tmpPackagePath);
                 return true;
             }
         }

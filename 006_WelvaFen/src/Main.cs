@@ -135,6 +135,7 @@ namespace WelvaFen
                                 // one piece.
                                 Host.Host.EchoLog(p.StandardOutput.ReadToEnd());
                             });
+                            p.Dispose();
                         
                         });
 
