@@ -41,10 +41,10 @@ namespace ZalreRio
             Host = host;
             FunctionName = "remove";
 
-            Run += E_addFunc_Run;
+            Run += E_removeFunc_Run;
         }
 
-        private void E_addFunc_Run(object sender, FunctionBaseEventArgs e)
+        private void E_removeFunc_Run(object sender, FunctionBaseEventArgs e)
         {
             foreach (var i in e.Args)
             {
