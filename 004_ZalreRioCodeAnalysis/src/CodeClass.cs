@@ -19,22 +19,17 @@ namespace ZalreRio.CodeAnalysis
         private string SplitOnArg(string str)
         {
             string returnText = "";
-            // The single-element array makes the outer loop run exactly once over str.
-            string[] SplitTest = { str };
-            foreach (var item in SplitTest)
+            foreach (var item in str)
             {
-                foreach (var item2 in item)
+                if (item == '(')
                 {
-                    if (item2 == '(')
-                    {
-                        // Returns the text before the first '(', e.g. "print(x" gives "print";
-                        // text with no '(' gives "", which the caller treats as no call.
-                        return returnText;
-                    }
-                    else
-                    {
-                        returnText += item2;
-                    }
+                    // Returns the text before the first '(', e.g. "print(x" gives "print";
+                    // text with no '(' gives "", which the caller treats as no call.
+                    return returnText;
+                }
+                else
+                {
+                    returnText += item;
                 }
             }
             return "";
@@ -58,13 +53,13 @@ namespace ZalreRio.CodeAnalysis
 
             // Net brace depth for the whole script: '{' adds one, '}' subtracts one; checked only
             // after the last line.
-            long CharCount = 0;
-            bool UseWord = false;
+            long BraceCount = 0;
+            bool InString = false;
 
             // Net parenthesis depth since the last '{', '}' or ';'; reset to zero after a call is
             // checked.
             long ParenCount = 0;
-            long CharCount2 = 0;
+            long ColumnCount = 0;
             long LineCount = 0;
             bool MultiLineComment = false;
             // Characters gathered since the last '{', '}' or ';', used to pull out the name of a
@@ -76,34 +71,34 @@ namespace ZalreRio.CodeAnalysis
                 string line = reader.ReadLine();
                 LineCount++;
                 // Column is 1-based and restarts on every line.
-                CharCount2 = 0;
+                ColumnCount = 0;
                 foreach (char item in line)
                 {
-                    CharCount2++;
+                    ColumnCount++;
                     if (item == '"')
                     {
                         // LastChar skips spaces, so "a" "b" is flagged as well as "a""b".
-                        if (!UseWord && LastChar == '"')
+                        if (!InString && LastChar == '"')
                         {
                             ScriptProbrem scriptProbrem = new ScriptProbrem();
                             scriptProbrem.Message = "文字列は連結されていません";
-                            scriptProbrem.StackCharCount = CharCount2;
+                            scriptProbrem.StackCharCount = ColumnCount;
                             scriptProbrem.StackLine = LineCount;
                             ScriptProbrems.Add(scriptProbrem);
                         }
 
                         // Every quote toggles string mode; there is no escape handling, so an
                         // escaped quote also toggles it.
-                        if (UseWord)
+                        if (InString)
                         {
-                            UseWord = false;
+                            InString = false;
                         }
                         else
                         {
-                            UseWord = true;
+                            InString = true;
                         }
                     }
-                    if (!UseWord)
+                    if (!InString)
                     {
                         if (!MultiLineComment)
                         {
@@ -111,12 +106,12 @@ namespace ZalreRio.CodeAnalysis
                             switch (item)
                             {
                                 case '{':
-                                    CharCount++;
+                                    BraceCount++;
                                     SettingStopper = true;
                                     break;
                                 case '}':
                                     SettingStopper = true;
-                                    CharCount--;
+                                    BraceCount--;
                                     break;
                                 case ';':
                                     SettingStopper = true;
@@ -139,14 +134,14 @@ namespace ZalreRio.CodeAnalysis
                             // missing ')' at the ';'.
                             if (SettingStopper)
                             {
-                                string a = SplitOnArg(Stopper).Trim();
+                                string name = SplitOnArg(Stopper).Trim();
 
-                                if (a != "")
+                                if (name != "")
                                 {
                                     if (ParenCount >= 1)
                                     {
                                         ScriptProbrem scriptProbrem = new ScriptProbrem();
-                                        scriptProbrem.StackCharCount = CharCount2;
+                                        scriptProbrem.StackCharCount = ColumnCount;
                                         scriptProbrem.StackLine = LineCount;
                                         scriptProbrem.Message = ")が必要です";
                                         ScriptProbrems.Add(scriptProbrem);
@@ -154,7 +149,7 @@ namespace ZalreRio.CodeAnalysis
                                     if (ParenCount <= -1)
                                     {
                                         ScriptProbrem scriptProbrem = new ScriptProbrem();
-                                        scriptProbrem.StackCharCount = CharCount2;
+                                        scriptProbrem.StackCharCount = ColumnCount;
                                         scriptProbrem.StackLine = LineCount;
                                         scriptProbrem.Message = " ( が必要です";
                                         ScriptProbrems.Add(scriptProbrem);
@@ -163,15 +158,15 @@ namespace ZalreRio.CodeAnalysis
 
                                     // Names not found as keys of ParserFunction.s_functions are
                                     // reported; the name has no white space around it.
-                                    if (ParserFunction.s_functions.ContainsKey(a))
+                                    if (ParserFunction.s_functions.ContainsKey(name))
                                     {
                                     }
                                     else
                                     {
                                         ScriptProbrem scriptProbrem = new ScriptProbrem();
-                                        scriptProbrem.StackCharCount = CharCount2;
+                                        scriptProbrem.StackCharCount = ColumnCount;
                                         scriptProbrem.StackLine = LineCount;
-                                        scriptProbrem.Message = $"{a}は標準では定義されていない関数です";
+                                        scriptProbrem.Message = $"{name}は標準では定義されていない関数です";
                                         ScriptProbrems.Add(scriptProbrem);
                                     }
                                 }
@@ -213,14 +208,14 @@ namespace ZalreRio.CodeAnalysis
                 }
             }
             // Brace imbalance carries no line or column; StackLine and StackCharCount stay 0.
-            if (CharCount > 0)
+            if (BraceCount > 0)
             {
                 ScriptProbrem scriptProbrem = new ScriptProbrem();
                 scriptProbrem.Message = "}が必要です";
                 ScriptProbrems.Add(scriptProbrem);
             }
 
-            if (CharCount < 0)
+            if (BraceCount < 0)
             {
                 ScriptProbrem scriptProbrem = new ScriptProbrem();
                 scriptProbrem.Message = "{は不要です";
