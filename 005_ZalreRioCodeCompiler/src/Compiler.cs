@@ -62,21 +62,21 @@ namespace ZalreRio.CodeCompiler
             // the running assembly's folder has it and the target folder does not; an existing
             // copy is never overwritten.
             if (File.Exists(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ZalreRio.dll")) 
-                && (!File.Exists(Path.Combine(Path.GetDirectoryName(filepath), "ZalreRio.dll"))) == true)
+                && !File.Exists(Path.Combine(Path.GetDirectoryName(filepath), "ZalreRio.dll")))
             {
                 File.Copy(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ZalreRio.dll"),
                     Path.Combine(Path.GetDirectoryName(filepath), "ZalreRio.dll"));
             }
 
-            string C = Resources.Program_cs;
-            if(IsDebug == true)
+            string code = Resources.Program_cs;
+            if(IsDebug)
             {
-                C = Resources.DebugProgram_cs;
+                code = Resources.DebugProgram_cs;
             }
-            C = C.Replace("/*EVS*/",buildOptions.EnableVisualStyles.ToString().ToLower());
-            C = C.Replace("/*CTD*/", buildOptions.CompatibleTextRenderingDefault.ToString().ToLower());
+            code = code.Replace("/*EVS*/",buildOptions.EnableVisualStyles.ToString().ToLower());
+            code = code.Replace("/*CTD*/", buildOptions.CompatibleTextRenderingDefault.ToString().ToLower());
 
-            CompilerResults results = icc.CompileAssemblyFromSource(parameters, C);
+            CompilerResults results = icc.CompileAssemblyFromSource(parameters, code);
             if(results.Errors.Count > 0)
             {
                 // Only the first compiler error is reported: the throw leaves on the first pass,
@@ -143,7 +143,7 @@ namespace ZalreRio.CodeCompiler
         public static Platform PlatformNameToPlatform(string str,Platform defaultplatform = Platform.AnyCPU)
         {
             string source = str.ToLower().Replace(" ", "");
-            if (source.Contains("any".ToLower()))
+            if (source.Contains("any"))
             {
                 // Either "32" or "86" selects the 32-bit-preferred variant, so "anycpu x86" and
                 // "any 32bit" give the same result.
