@@ -16,17 +16,17 @@ namespace WelvaFen
         {
             Name = "WelvaFen";
             Description = "ZalreRioを実行可能形式でビルドするプラグインです";
-            BP b = new BP();
-            b.Host = this;
+            ExeBuilder b = new ExeBuilder();
+            b.Plugin = this;
             this.Host.RegisterBuilder(b);
             this.Host.OpenWindowControl(b.UI, OpenLocation.RightSide);
         }
     }
-    public class BP:BuilderBase{
-        public Main Host;
+    public class ExeBuilder:BuilderBase{
+        public Main Plugin;
         public UI UI = new UI();
 
-        public BP()
+        public ExeBuilder()
         {
             Name = "WelvaFen";
             Extension = ".exe";
@@ -42,13 +42,12 @@ namespace WelvaFen
             {
                 List<string> dependencyList = new List<string>();
 
-                string Text = text;
-                Host.Host.EchoLog("依存関係の情報を収集しています");
+                Plugin.Host.EchoLog("依存関係の情報を収集しています");
 
                 // Collects import targets before compiling so they can be copied next to the
                 // output once the build succeeds.
                 MatchCollection mc =
-                    new Regex("import.\"(.+?).\"").Matches(Text);
+                    new Regex("import.\"(.+?).\"").Matches(text);
 
                 for (int i = 0; i < mc.Count; i++)
                 {
@@ -63,26 +62,26 @@ namespace WelvaFen
                         dependencyList.Add(tname);
                     }
                 }
-                Host.Host.EchoLog("'" + fname + "' のビルドを実行しています");
+                Plugin.Host.EchoLog("'" + fname + "' のビルドを実行しています");
                 if (Compiler.Compile(text, filename, null, null, this.UI.Options))
                 {
-                    Host.Host.EchoLog("成功:'" + fname + "' のビルドに成功しました");
-                    Host.Host.EchoLog("依存関係にあるファイルをコピーしています");
+                    Plugin.Host.EchoLog("成功:'" + fname + "' のビルドに成功しました");
+                    Plugin.Host.EchoLog("依存関係にあるファイルをコピーしています");
                     // Copying happens only on success, so a failed build leaves the output folder
                     // unchanged.
                     CopyFiles(dependencyList, Path.GetDirectoryName(filename));
-                    Host.Host.EchoLog("ビルドに成功しました");
+                    Plugin.Host.EchoLog("ビルドに成功しました");
                 }
                 else
                 {
-                    Host.Host.EchoLog("失敗:'" + fname + "' のビルドに失敗しました");
+                    Plugin.Host.EchoLog("失敗:'" + fname + "' のビルドに失敗しました");
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                Host.Host.EchoLog("WelvaFen CodeCompilerからの例外:" + ex.Message);
-                Host.Host.EchoLog("失敗:'" + fname + "' のビルドに失敗しました");
+                Plugin.Host.EchoLog("WelvaFen CodeCompilerからの例外:" + ex.Message);
+                Plugin.Host.EchoLog("失敗:'" + fname + "' のビルドに失敗しました");
                 return false;
             }
             return true;
@@ -104,7 +103,7 @@ namespace WelvaFen
                     {
                         // A windowed exe is started through the shell with no output capture.
                         Process.Start(filename); //実行
-                        Host.Host.EchoLog("'" + Path.GetFileName(filename) + "'を実行しました");
+                        Plugin.Host.EchoLog("'" + Path.GetFileName(filename) + "'を実行しました");
                         return true;
                     }
                     else
@@ -117,23 +116,23 @@ namespace WelvaFen
                         p.StartInfo.RedirectStandardInput = false;
                         p.StartInfo.RedirectStandardOutput = true;
                         p.Start();
-                        Host.Host.EchoLog("'" + Path.GetFileName(filename) + "'を実行しました");
+                        Plugin.Host.EchoLog("'" + Path.GetFileName(filename) + "'を実行しました");
                         // Output is read on a worker thread so the editor does not block. Each
                         // line is handed to the main thread because EchoLog runs there.
                         Task.Run(() => {
                             while (!p.HasExited)
                             {
                                 string line = p.StandardOutput.ReadLine();
-                                Host.Host.RunMainThread(() =>
+                                Plugin.Host.RunMainThread(() =>
                                 {
-                                    Host.Host.EchoLog(line);
+                                    Plugin.Host.EchoLog(line);
                                 });
                             }
-                            Host.Host.RunMainThread(() =>
+                            Plugin.Host.RunMainThread(() =>
                             {
                                 // After exit, any output still buffered is flushed to the log in
                                 // one piece.
-                                Host.Host.EchoLog(p.StandardOutput.ReadToEnd());
+                                Plugin.Host.EchoLog(p.StandardOutput.ReadToEnd());
                             });
                             p.Dispose();
                         
