@@ -17,11 +17,11 @@ namespace Shangri_la
 {
     public partial class PackSpy:Window
     {
-        Main Host;
+        Main Plugin;
 
-        public PackSpy(Main mw)
+        public PackSpy(Main plugin)
         {
-            Host = mw;
+            Plugin = plugin;
             InitializeComponent();
         }
 
@@ -54,7 +54,7 @@ namespace Shangri_la
         private void Read(ZalreRio.Package pkg)
         {
             // The package's data text opens in the host's editor under the title "PackSpy".
-            Host.Host.OpenText(pkg.data, "PackSpy");
+            Plugin.Host.OpenText(pkg.data, "PackSpy");
         }
 
         private void Rectangle_PreviewDragOver(object sender, DragEventArgs e)
