@@ -22,20 +22,20 @@ namespace Shangri_la_Studio
     /// </summary>
     public partial class MainWindow : Window
     {
-        public HostClass Chi; // 拡張のホスト
+        public HostClass Host; // 拡張のホスト
         public List<PluginBase> plugins = new List<PluginBase>(); // 読み込まれた拡張のリスト
         public Dictionary<System.Windows.Controls.ListBoxItem, BuilderBase> Builders = new Dictionary<System.Windows.Controls.ListBoxItem, BuilderBase>();
         public MainWindow()
         {
             InitializeComponent();
-            Chi = new HostClass(this);
+            Host = new HostClass(this);
             LoadPlugins(); // 拡張を読み込む
 
             // Selecting the first builder only works because LoadPlugins has already run each
             // plugin's Init, where builders register themselves. With no builders, nothing is
             // selected.
-            if (buildPropiders.Items.Count > 0)
-                buildPropiders.SelectedIndex = 0;
+            if (buildProviders.Items.Count > 0)
+                buildProviders.SelectedIndex = 0;
         }
         public void LoadPlugins()
         {
@@ -61,7 +61,7 @@ namespace Shangri_la_Studio
                     // example to register builders or menu items, from inside Init.
                     var plugin = GetPlugin(filename, out guid, out dll); // 拡張情報を取得
                     if (plugin == null) continue; // 拡張情報が無効な場合はスキップ
-                    plugin.Host = Chi;
+                    plugin.Host = Host;
                     plugins.Add(plugin);
                     plugin.Init();
                 }
@@ -86,7 +86,7 @@ namespace Shangri_la_Studio
                     if (plg != null) // 拡張の基となるクラスである場合
                     {
                         guid = t.GUID.ToString();
-                        dll = (assembly);
+                        dll = assembly;
                         break;
                     }
                 }
@@ -98,7 +98,7 @@ namespace Shangri_la_Studio
             }
             // Reaching here with plg null means no PluginBase type was found, and the caller skips
             // the file.
-            dll = (assembly);
+            dll = assembly;
             return plg;
         }
         private void logo_MouseDown(object sender, MouseButtonEventArgs e)
@@ -337,11 +337,11 @@ namespace Shangri_la_Studio
             OpenTab(doc);
         }
 
-        public void OpenTab(WindowControl wc, bool iscanattbled = false, bool moveto = true) // タブを開くメソッド
+        public void OpenTab(WindowControl wc, bool isAnchorable = false, bool moveto = true) // タブを開くメソッド
         {
             // Both branches add to the document pane; the flag only chooses between an anchorable
             // item and a document item.
-            if (iscanattbled)
+            if (isAnchorable)
             {
                 var doc = new LayoutAnchorable();
                 doc.Title = wc.Title;
@@ -562,13 +562,13 @@ namespace Shangri_la_Studio
         public void BuildAndRun()
         {
             var doc = (SelectedTab as DocumentPane);
-            if (doc != null && buildPropiders.SelectedItem != null)
+            if (doc != null && buildProviders.SelectedItem != null)
             {
                 // The selected ListBoxItem is the key into Builders. With no builder selected,
                 // nothing is built.
-                if (!Builders[(System.Windows.Controls.ListBoxItem)buildPropiders.SelectedItem].BuildAndRun(doc.textBox.Text, filepath.Text))
+                if (!Builders[(System.Windows.Controls.ListBoxItem)buildProviders.SelectedItem].BuildAndRun(doc.textBox.Text, filepath.Text))
                 {
-                    System.Windows.MessageBox.Show("ビルドして実行に失敗しました", Builders[(System.Windows.Controls.ListBoxItem)buildPropiders.SelectedItem].Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                    System.Windows.MessageBox.Show("ビルドして実行に失敗しました", Builders[(System.Windows.Controls.ListBoxItem)buildProviders.SelectedItem].Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                 }
             }
         }
@@ -593,7 +593,7 @@ namespace Shangri_la_Studio
         {
             try
             {
-                return Builders[(System.Windows.Controls.ListBoxItem)buildPropiders.SelectedItem].Extension;
+                return Builders[(System.Windows.Controls.ListBoxItem)buildProviders.SelectedItem].Extension;
             }
             catch
             {
@@ -601,7 +601,7 @@ namespace Shangri_la_Studio
             }
         }
 
-        private void buildPropiders_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        private void buildProviders_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
             // Changing the builder rewrites the extension of the output path to match the new
             // builder.
@@ -693,7 +693,7 @@ namespace Shangri_la_Studio
                 }
             }
         }
-        public void Seartch()
+        public void Search()
         {
             if (SelectedTab != null)
             {
@@ -720,7 +720,7 @@ namespace Shangri_la_Studio
 
         private void MenuItem_Click_9(object sender, RoutedEventArgs e)
         {
-            Seartch();
+            Search();
         }
 
         public class HostClass : PluginHost // 拡張から呼び出されるホスト
@@ -768,7 +768,7 @@ namespace Shangri_la_Studio
                 var item = new System.Windows.Controls.ListBoxItem();
                 item.Foreground = Brushes.White;
                 item.Content = builder.Name;
-                Host.buildPropiders.Items.Add(item);
+                Host.buildProviders.Items.Add(item);
                 // The same item object is both shown in the combo box and used as the Builders
                 // key. Adding the item first means a key collision would leave an item in the list
                 // with no builder.
